@@ -40,7 +40,7 @@ namespace testBallGame1
             }
 
             PresentationParameters pp = graphics.GraphicsDevice.PresentationParameters;
-            renderTarget = new RenderTarget2D(graphics.GraphicsDevice, pp.BackBufferWidth, pp.BackBufferHeight, 1, graphics.GraphicsDevice.DisplayMode.Format);
+            renderTarget = new RenderTarget2D(graphics.GraphicsDevice, pp.BackBufferWidth, pp.BackBufferHeight, false, graphics.GraphicsDevice.DisplayMode.Format, DepthFormat.None);
             
         }
 
@@ -55,22 +55,16 @@ namespace testBallGame1
 
         public Texture2D GetDrawBgTex(SpriteBatch spriteBatch)
         {
-            graphics.GraphicsDevice.SetRenderTarget(0, renderTarget);
+            graphics.GraphicsDevice.SetRenderTarget(renderTarget);
             graphics.GraphicsDevice.Clear(Color.White);
-            spriteBatch.Begin(SpriteBlendMode.None,
-        SpriteSortMode.Deferred,
-        SaveStateMode.SaveState);
-            postProcessEff.Begin();
-            postProcessEff.CurrentTechnique.Passes[0].Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque, null, null, null, postProcessEff);
            
             postProcessEff.Parameters["fTimer"].SetValue(time);
             // 绘画
             spriteBatch.Draw(bgTex, new Rectangle(0, 0, 1024, 720), new Color(0, 0, 0, 0));
-            postProcessEff.CurrentTechnique.Passes[0].End();
-            postProcessEff.End();
             spriteBatch.End();
-            graphics.GraphicsDevice.SetRenderTarget(0, null);
-            return renderTarget.GetTexture();
+            graphics.GraphicsDevice.SetRenderTarget(null);
+            return renderTarget;
         }
     }
 }

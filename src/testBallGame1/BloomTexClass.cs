@@ -34,8 +34,8 @@ namespace testBallGame1
             width /= 2;
             height /= 2;
 
-            renderTarget1 = new RenderTarget2D(graphics.GraphicsDevice, width, height, 1, format);
-            renderTarget2 = new RenderTarget2D(graphics.GraphicsDevice, width, height, 1, format);
+            renderTarget1 = new RenderTarget2D(graphics.GraphicsDevice, width, height, false, format, DepthFormat.None);
+            renderTarget2 = new RenderTarget2D(graphics.GraphicsDevice, width, height, false, format, DepthFormat.None);
           
 
             
@@ -46,8 +46,8 @@ namespace testBallGame1
             // Pass 1: draw the scene into rendertarget 1, using a
             // shader that extracts only the brightest parts of the image.
             
-            graphics.GraphicsDevice.SetRenderTarget(0, renderTarget1);
-            graphics.GraphicsDevice.Clear(Color.TransparentBlack);
+            graphics.GraphicsDevice.SetRenderTarget(renderTarget1);
+            graphics.GraphicsDevice.Clear(Color.Transparent);
 
             bloomExtractEffect.Parameters["BloomThreshold"].SetValue(settings.BloomThreshold);
             DrawFullscreenQuad(baseTex, renderTarget1.Width, renderTarget1.Height,bloomExtractEffect,spriteBatch);
@@ -55,23 +55,23 @@ namespace testBallGame1
             // Pass 2: draw from rendertarget 1 into rendertarget 2,
             // using a shader to apply a horizontal gaussian blur filter.
             
-            graphics.GraphicsDevice.SetRenderTarget(0,renderTarget2);
-            graphics.GraphicsDevice.Clear(Color.TransparentBlack);
+            graphics.GraphicsDevice.SetRenderTarget(renderTarget2);
+            graphics.GraphicsDevice.Clear(Color.Transparent);
 
             SetBlurEffectParameters(1.0f / (float)renderTarget1.Width, 0);
 
-            DrawFullscreenQuad(renderTarget1.GetTexture(), renderTarget2.Width, renderTarget2.Height, gaussianBlurEffect,spriteBatch);
+            DrawFullscreenQuad(renderTarget1, renderTarget2.Width, renderTarget2.Height, gaussianBlurEffect,spriteBatch);
             
 
 
             // Pass 3: draw from rendertarget 2 back into rendertarget 1,
             // using a shader to apply a vertical gaussian blur filter.
-            graphics.GraphicsDevice.SetRenderTarget(0,renderTarget1);
-            graphics.GraphicsDevice.Clear(Color.TransparentBlack);
+            graphics.GraphicsDevice.SetRenderTarget(renderTarget1);
+            graphics.GraphicsDevice.Clear(Color.Transparent);
 
             SetBlurEffectParameters(0, 1.0f / (float)renderTarget1.Height);
 
-            DrawFullscreenQuad(renderTarget2.GetTexture(), renderTarget1.Width, renderTarget1.Height,gaussianBlurEffect,spriteBatch);
+            DrawFullscreenQuad(renderTarget2, renderTarget1.Width, renderTarget1.Height,gaussianBlurEffect,spriteBatch);
             
 
             // Pass 4: draw both rendertarget 1 and the original scene
@@ -86,24 +86,18 @@ namespace testBallGame1
 
             graphics.GraphicsDevice.Textures[1] = baseTex;
             
-            graphics.GraphicsDevice.SetRenderTarget(0,null);
+            graphics.GraphicsDevice.SetRenderTarget(null);
             graphics.GraphicsDevice.Clear(Color.White);
-            DrawFullscreenQuad(renderTarget1.GetTexture(),renderTarget1.Width*2,renderTarget1.Height*2,bloomCombineEffect,spriteBatch);
+            DrawFullscreenQuad(renderTarget1,renderTarget1.Width*2,renderTarget1.Height*2,bloomCombineEffect,spriteBatch);
         }
 
         /// helper for drawing a texture into a rendertarget
         void DrawFullscreenQuad(Texture2D texture, int width, int height,
                                 Effect effect,SpriteBatch spriteBatch)
         {
-            spriteBatch.Begin(SpriteBlendMode.None,
-        SpriteSortMode.Deferred,
-        SaveStateMode.None);
-            effect.Begin();
-            effect.CurrentTechnique.Passes[0].Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque, null, null, null, effect);
             spriteBatch.Draw(texture, new Rectangle(0, 0, width, height), Color.White);
             spriteBatch.End();
-            effect.CurrentTechnique.Passes[0].End();
-            effect.End();
         }
 
         void SetBlurEffectParameters(float dx, float dy)

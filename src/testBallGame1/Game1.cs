@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -52,7 +51,7 @@ namespace testBallGame1
 
         int iCurType = 0;
 
-        public Game1()
+        public Game1(params string[] args)
         {
             graphics = new GraphicsDeviceManager(this);
             // The managers are given Content here, before LoadContent registers textures and fonts
@@ -63,6 +62,11 @@ namespace testBallGame1
 
             Tex2DManager.SetContent(Content);
             FontManager.SetContent(Content);
+
+            if (args.Length > 0 && args[0] == "-edit")
+            {
+                iCurType = -1;
+            }
         }
 
         /// <summary>
@@ -178,7 +182,7 @@ namespace testBallGame1
             // The render target matches the back buffer size, with one mip level and the display
             // format, so the bloom pass can use it as a full-screen image.
             renderTargetFX = new RenderTarget2D(graphics.GraphicsDevice, pp.BackBufferWidth,
-                        pp.BackBufferHeight, 1, graphics.GraphicsDevice.DisplayMode.Format);
+                        pp.BackBufferHeight, false, graphics.GraphicsDevice.DisplayMode.Format, DepthFormat.None);
 
             level = new LevelGame();
             startMuen = new StartMuen();
@@ -231,7 +235,7 @@ namespace testBallGame1
             }
 
             // iCurType selects the screen: -1 editor, 0 start, 1 stage choice, 2 level choice, 3
-            // play, 4 paused, 5 fail, 6 success. Nothing in this class sets -1, and Draw must
+            // play, 4 paused, 5 fail, 6 success. Only the "-edit" argument sets -1, and Draw must
             // handle the same values.
             switch (iCurType)
             {
@@ -471,18 +475,17 @@ namespace testBallGame1
             }
 
             // Everything queued through DrawHelper this frame is drawn into renderTargetFX, not
-            // the back buffer. The target must be set back to null before GetTexture below,
-            // because XNA 3.1 only hands out the texture of a render target that is no longer
-            // bound.
-            GraphicsDevice.SetRenderTarget(0, renderTargetFX);
+            // the back buffer. The target must be set back to null before it is used as a
+            // texture below.
+            GraphicsDevice.SetRenderTarget(renderTargetFX);
 
             DrawHelper.Draw(spriteBatch);
 
-            GraphicsDevice.SetRenderTarget(0, null);
+            GraphicsDevice.SetRenderTarget(null);
 
             // The bloom pass draws the captured frame to the back buffer, so nothing should be
             // queued with DrawHelper after this point in the frame.
-            bloomTexC.GetDrawBgTex(spriteBatch, renderTargetFX.GetTexture());
+            bloomTexC.GetDrawBgTex(spriteBatch, renderTargetFX);
 
             base.Draw(gameTime);
         }

@@ -537,6 +537,10 @@ namespace testBallGame1
                             ChangeAllHole();
                             levelComputeType = 0;
                             RecordBall();
+                            foreach (PropBall item in propBallList)
+                            {
+                                item.EndTurn();
+                            }
                         }
                     }
 

@@ -7,7 +7,7 @@ namespace testBallGame1
         /// </summary>
         static void Main(string[] args)
         {
-            using (Game1 game = new Game1())
+            using (Game1 game = new Game1(args))
             {
                 game.Run();
             }

@@ -1,4 +1,4 @@
-using Microsoft.Xna.Framework.Storage;
+using System;
 using System.IO;
 
 namespace XnaGraphicEngine.Helpers
@@ -9,7 +9,7 @@ namespace XnaGraphicEngine.Helpers
         /// Read once when the class is first used. The sub-folder paths are rebuilt from it on
         /// every property access.
         /// </summary>
-        public static readonly string GameBaseDirectory = StorageContainer.TitleLocation;
+        public static readonly string GameBaseDirectory = AppContext.BaseDirectory;
 
         public static string ContentDirectory
         {

@@ -221,7 +221,7 @@ namespace XnaGraphicEngine.Helpers
 
         public static void Draw(SpriteBatch spriteBatch)
         {
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             DrawTex2DNode node = head;
             for (int i = 0; i < needDrawNum; i++)
             {
@@ -239,7 +239,7 @@ namespace XnaGraphicEngine.Helpers
 
         public static void Draw(SpriteBatch spriteBatch, Rectangle cam)
         {
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             DrawTex2DNode node = head;
             for (int i = 0; i < needDrawNum; i++)
             {

@@ -70,7 +70,7 @@ namespace XnaGraphicEngine.Helpers
         public LineManager3D(GraphicsDevice inDevice, Effect inEffect)
         {
             device = inDevice;
-            decl = new VertexDeclaration(device, VertexPositionColor.VertexElements);
+            decl = VertexPositionColor.VertexDeclaration;
             effect = inEffect;
             if (effect != null)
                 GetParameters();
@@ -82,7 +82,7 @@ namespace XnaGraphicEngine.Helpers
         public void Update()
         {
             // Requires a non-null effect.
-            effect.CommitChanges();
+            effect.CurrentTechnique.Passes[0].Apply();
         }
 
         protected virtual void GetParameters()
@@ -161,11 +161,8 @@ namespace XnaGraphicEngine.Helpers
                 try
                 {
                     // These blend and depth states stay set on the device after Render returns.
-                    device.RenderState.AlphaBlendEnable = true;
-                    device.RenderState.SourceBlend = Blend.SourceAlpha;
-                    device.RenderState.DestinationBlend = Blend.InverseSourceAlpha;
-                    device.VertexDeclaration = decl;
-                    device.RenderState.DepthBufferEnable = true;
+                    device.BlendState = BlendState.NonPremultiplied;
+                    device.DepthStencilState = DepthStencilState.Default;
 
                     if (effect == null)
                     {
@@ -177,17 +174,12 @@ namespace XnaGraphicEngine.Helpers
 
                     // The effect must contain a technique named LineRendering3D.
                     effect.CurrentTechnique = effect.Techniques["LineRendering3D"];
-                    effect.Begin();
-
                     for (int i = 0; i < effect.CurrentTechnique.Passes.Count; i++)
                     {
                         EffectPass pass = effect.CurrentTechnique.Passes[i];
-                        pass.Begin();
-                        device.DrawUserPrimitives<VertexPositionColor>(PrimitiveType.LineList, lineVertices, 0, numOfPrimitives);
-                        pass.End();
+                        pass.Apply();
+                        device.DrawUserPrimitives<VertexPositionColor>(PrimitiveType.LineList, lineVertices, 0, numOfPrimitives, decl);
                     }
-
-                    effect.End();
                 }
                 catch (Exception exception)
                 {

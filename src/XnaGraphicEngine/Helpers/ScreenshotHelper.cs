@@ -17,7 +17,7 @@ namespace XnaGraphicEngine.Helpers
 
         static string ScreenshotNameBuilder(int num,string gameName)
         {
-            return Directories.ScreenshotsDirectory + "\\" + gameName + "_" + num.ToString("0000") + ".jpg";
+            return Path.Combine(Directories.ScreenshotsDirectory, gameName + "_" + num.ToString("0000") + ".jpg");
         }
 
         /// <summary>
@@ -94,10 +94,15 @@ namespace XnaGraphicEngine.Helpers
                     screenshotNum = ScreenshotHelper.GetCurrentScreenshotNum(gameName) + 1;
                 }
 
-                using(ResolveTexture2D screen = new ResolveTexture2D(device,device.PresentationParameters.BackBufferWidth,device.PresentationParameters.BackBufferHeight,1,SurfaceFormat.Color))
+                int width = device.PresentationParameters.BackBufferWidth;
+                int height = device.PresentationParameters.BackBufferHeight;
+                using(Texture2D screen = new Texture2D(device,width,height,false,SurfaceFormat.Color))
+                using(FileStream file = File.Create(ScreenshotNameBuilder(screenshotNum,gameName)))
                 {
-                    device.ResolveBackBuffer(screen);
-                    screen.Save(ScreenshotNameBuilder(screenshotNum,gameName),ImageFileFormat.Jpg);
+                    Microsoft.Xna.Framework.Color[] data = new Microsoft.Xna.Framework.Color[width * height];
+                    device.GetBackBufferData(data);
+                    screen.SetData(data);
+                    screen.SaveAsJpeg(file,width,height);
                 }
 
                 // Reached only after a successful save, so a failed shot reuses its number.
