@@ -106,8 +106,8 @@ namespace ContentStub
             File.WriteAllBytes(Path.Combine(dir, name + ".xnb"), xnb);
         }
 
-        // A float parameter of 1 x columns, with its value.
-        static void Parameter(BinaryWriter w, string name, int columns)
+        // A float parameter of 1 x columns: its class, type, name, semantic, annotations and size.
+        static void Header(BinaryWriter w, string name, int columns)
         {
             w.Write((byte)(columns == 1 ? 0 : 1));  // class: scalar or vector
             w.Write((byte)3);                       // type: single
@@ -116,30 +116,29 @@ namespace ContentStub
             w.Write(0);                             // annotations
             w.Write((byte)1);
             w.Write((byte)columns);
-            w.Write(0);                             // elements
-            w.Write(0);                             // struct members
-            for (int i = 0; i < columns; i++)
-                w.Write(0f);
         }
 
         static void Scalar(BinaryWriter w, string name)
         {
-            Parameter(w, name, 1);
+            Header(w, name, 1);
+            w.Write(0);                             // elements
+            w.Write(0);                             // struct members
+            w.Write(0f);
         }
 
         static void Array(BinaryWriter w, string name, int columns, int count)
         {
-            w.Write((byte)(columns == 1 ? 0 : 1));
-            w.Write((byte)3);
-            w.Write(name);
-            w.Write("");
-            w.Write(0);
-            w.Write((byte)1);
-            w.Write((byte)columns);
-            w.Write(count);
+            Header(w, name, columns);
+            w.Write(count);                         // elements, each with its value
             for (int i = 0; i < count; i++)
-                Parameter(w, "", columns);
-            w.Write(0);
+            {
+                Header(w, "", columns);
+                w.Write(0);
+                w.Write(0);
+                for (int j = 0; j < columns; j++)
+                    w.Write(0f);
+            }
+            w.Write(0);                             // struct members
         }
 
         // ---------------------------------------------------------------- XACT

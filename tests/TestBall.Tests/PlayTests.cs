@@ -113,7 +113,7 @@ namespace TestBall.Tests
             Frame frame = game.WaitFor(500, 330, StageCard0, "the stage menu");
             AssertColour(StageCard1, frame[950, 330]);
             game.Click(950, 330);
-            game.WaitFor(frame => frame[500, 330].Near(StageCard1) && frame[50, 330].Near(StageCard0), "stage 2 in the centre", 5);
+            game.WaitFor(frame => frame[325, 225].Near(StageCard1) && frame[50, 330].Near(StageCard0), "stage 2 in the centre", 5);
             game.Click(500, 330);
             frame = game.WaitFor(20, 450, LevelPage1, "the level menu of stage 2");
             AssertColour(Lock, frame[140, 228]);
@@ -135,7 +135,7 @@ namespace TestBall.Tests
             game.Click(800, 640);
             game.WaitFor(20, 450, LevelPage2, "the second page");
             game.Click(100, 640);
-            game.WaitFor(20, 450, LevelPage1, "the first page again");
+            game.WaitFor(1000, 450, LevelPage1, "the first page again");
             game.Click(140, 235);
             game.WaitFor(300, 500, Table1, "level 1");
             game.Key("Escape");
