@@ -32,8 +32,6 @@ namespace TestBall.Tests
                 start.ArgumentList.Add(arg);
             start.Environment["ALSOFT_DRIVERS"] = "null";
             process = Process.Start(start);
-            process.OutputDataReceived += (s, e) => { };
-            process.ErrorDataReceived += (s, e) => { };
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();
 
