@@ -266,7 +266,7 @@ namespace testBallGame1
             }
             else if (cueType == 2)
             {
-                Atime += gameTime.ElapsedGameTime.Milliseconds;
+                Atime += (float)gameTime.ElapsedGameTime.TotalMilliseconds;
                 if (Atime > 1100)
                 {
                     cueType = 3;
@@ -275,7 +275,7 @@ namespace testBallGame1
             }
             else if (cueType == 3)
             {
-                Atime += gameTime.ElapsedGameTime.Milliseconds;
+                Atime += (float)gameTime.ElapsedGameTime.TotalMilliseconds;
                 if (Atime > 500)
                 {
                     cueType = 4;

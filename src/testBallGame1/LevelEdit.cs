@@ -33,6 +33,8 @@ namespace testBallGame1
         {
             ballList.Clear();
             propBallList.Clear();
+            chooseBall = null;
+            choosePropBall = null;
 
             // Holes are placed in slot order 0,1,2 along the top and 3,4,5 along the bottom. Slot
             // 3 is bottom-left and slot 5 is bottom-right.
@@ -227,7 +229,6 @@ namespace testBallGame1
             if (chooseBall != null)
             {
                 chooseBall.pos =Input.GetMousePosV2();//球跟随鼠标移动
-                return;
             }
             else if (choosePropBall != null)
             {

@@ -39,9 +39,7 @@ namespace testBallGame1
 
         public int UpDate(GameTime gameTime)
         {
-            // Milliseconds is only the millisecond component of the frame time, so a frame of a
-            // second or longer adds less than its full length.
-            passTime += (float)gameTime.ElapsedGameTime.Milliseconds;
+            passTime += (float)gameTime.ElapsedGameTime.TotalMilliseconds;
             // curType is the results sequence: 0 pause, 1 combo, 2 life, 3 score count-up, 4
             // pause, 5 to 7 one star each, 8 wait for a button.
             switch (curType)

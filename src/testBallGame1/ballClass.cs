@@ -205,7 +205,10 @@ namespace testBallGame1
                 Vector2 newsp = this.s_speed + this.speed;
                 Vector2 newsp1 = this.pos + Vector2.Normalize(newsp);
 
-                this.pos += Vector2.Normalize(newsp) * (range - pengzhuangNum);
+                Vector2 lineNormal = Vector2.Normalize(new Vector2(linePos1.Y - linePos2.Y, linePos2.X - linePos1.X));
+                if (Vector2.Dot(lineNormal, this.pos - linePos1) < 0)
+                    lineNormal = -lineNormal;
+                this.pos += lineNormal * (range - pengzhuangNum);
                 this.s_speed = Vector2.Zero;
                 // A point one unit along the travel direction is compared with the current
                 // distance. Only a ball heading into the wall is turned and plays the sound, so a

@@ -196,6 +196,7 @@ namespace TestBall.Tests
             ball.SetSpeed(new Vector2(0, -100));
             Assert.True(ball.TestPengZhuangLine(new Vector2(101, 61), new Vector2(479, 61)));
             Assert.Equal(100, ball.speed.Y, 0.5);
+            Assert.Equal(72.5, ball.pos.Y, 0.01);
 
             var resting = new ballClass(new Vector2(323, 300), 2);
             ball.pos = new Vector2(300, 300);
@@ -203,6 +204,12 @@ namespace TestBall.Tests
             Assert.True(ball.TestPengZhuangBall(resting, 0, 1));
             Assert.Equal(90, resting.speed.X, 0.5);
             Assert.Equal(10, ball.speed.X, 0.5);
+        }
+
+        [Fact]
+        public void Aim_ParallelVectorsAreAtNoAngle()
+        {
+            Assert.Equal(0, Vector2Helper.GetAngleBetweenVectors(new Vector2(40, 40), new Vector2(80, 80)), 0.001);
         }
 
         [Fact]

@@ -123,23 +123,23 @@ namespace XnaGraphicEngine.Helpers
                         }
                     break;
                 case 6:
-                        // Cases 6 and 7 read sourRect.Value, so they need a source rectangle. The
-                        // cull box ignores scale, rotation and origin.
-                        Rectangle re6 = new Rectangle((int)destPos.X, (int)destPos.Y, sourRect.Value.Width, sourRect.Value.Height);
+                        // Cases 6 and 7 cull with sourRect, or the whole texture where it is null.
+                        // The cull box ignores scale, rotation and origin.
+                        Rectangle re6 = new Rectangle((int)destPos.X, (int)destPos.Y, (sourRect ?? tex.Bounds).Width, (sourRect ?? tex.Bounds).Height);
                         if (Cam.Intersects(re6))
                         {
                             spriteBatch.Draw(tex, destPos - new Vector2(Cam.X, Cam.Y), sourRect, color, angle, rotationMid, sacle, eff, 0f);
                         }
                     break;
                 case 7:
-                        Rectangle re7 = new Rectangle((int)destPos.X, (int)destPos.Y, sourRect.Value.Width, sourRect.Value.Height);
+                        Rectangle re7 = new Rectangle((int)destPos.X, (int)destPos.Y, (sourRect ?? tex.Bounds).Width, (sourRect ?? tex.Bounds).Height);
                         if (Cam.Intersects(re7))
                         {
-                            spriteBatch.Draw(tex, destPos, sourRect, color, angle, rotationMid, v2Sacle, eff, 0f);
+                            spriteBatch.Draw(tex, destPos - new Vector2(Cam.X, Cam.Y), sourRect, color, angle, rotationMid, v2Sacle, eff, 0f);
                         }
                     break;
                 case 8:
-                    spriteBatch.DrawString(font, text, destPos, color);
+                    spriteBatch.DrawString(font, text, destPos - new Vector2(Cam.X, Cam.Y), color);
                     break;
             }
         }

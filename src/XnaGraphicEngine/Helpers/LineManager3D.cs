@@ -168,6 +168,7 @@ namespace XnaGraphicEngine.Helpers
                     {
                         Log.Write("LineManager3D.Render失败. numOfPrimitives=" + numOfPrimitives + ", numOfLines=" + numOfLines
                             + ". Error: effect == null");
+                        numOfLines = 0;
                         return;
                     }
                     SetParameters(inMatrix);

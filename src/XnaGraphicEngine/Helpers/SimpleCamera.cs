@@ -325,9 +325,8 @@ namespace XnaGraphicEngine.Helpers
         }//沿摄影机方向旋转
         public void RotateWithDir(float angle)
         {
-            // Roll: the look-at point and direction are unchanged, only up and right turn. The
-            // axis is not normalized here, while CreateFromAxisAngle expects a unit axis.
-            Matrix rotateMat = Matrix.CreateFromAxisAngle(cameraDir, angle);
+            // Roll: the look-at point and direction are unchanged, only up and right turn.
+            Matrix rotateMat = Matrix.CreateFromAxisAngle(Vector3.Normalize(cameraDir), angle);
             cameraUp = Vector3.Normalize(Vector3.Transform(cameraUp, rotateMat));
             cameraRight = Vector3.Normalize(Vector3.Cross(cameraDir, cameraUp));
             cameraViewMatrix = Matrix.CreateLookAt(cameraPos,
