@@ -186,30 +186,30 @@ namespace testBallGame1
         }
 
         /// <summary>
-        /// offest places this page relative to the centre page. The star and lock icons add
+        /// offset places this page relative to the centre page. The star and lock icons add
         /// midVector2.X by hand because they are not drawn relative to pic.
         /// </summary>
-        void DrawLevel(Texture2D pic,Vector2 offest,int startlevel)
+        void DrawLevel(Texture2D pic,Vector2 offset,int startlevel)
         {
-            DrawHelper.AddDrawTex(pic, midVector2 + offest, Color.White, 5);
+            DrawHelper.AddDrawTex(pic, midVector2 + offset, Color.White, 5);
             for (int i = 0; i < 10; i++)
             {
                 if (levellock[startlevel + i] == 0)
                 {
-                    DrawHelper.AddDrawTex(lockTex, new Vector2(125 + (i % 5) * 188 + offest.X+midVector2.X, 208 + (i / 5) * 186), Color.White, 6);
+                    DrawHelper.AddDrawTex(lockTex, new Vector2(125 + (i % 5) * 188 + offset.X+midVector2.X, 208 + (i / 5) * 186), Color.White, 6);
                 }
                 // Up to three stars are drawn, one for each star count above 0, 1 and 2.
                 if (levelStar[startlevel + i] > 0)
                 {
-                    DrawHelper.AddDrawTex(starTex, new Vector2(60 + (i % 5) * 188 + offest.X + midVector2.X, 268 + (i / 5) * 186), Color.White, 6);
+                    DrawHelper.AddDrawTex(starTex, new Vector2(60 + (i % 5) * 188 + offset.X + midVector2.X, 268 + (i / 5) * 186), Color.White, 6);
                 }
                 if (levelStar[startlevel + i] > 1)
                 {
-                    DrawHelper.AddDrawTex(starTex, new Vector2(118 + (i % 5) * 188 + offest.X + midVector2.X, 288 + (i / 5) * 186), Color.White, 6);
+                    DrawHelper.AddDrawTex(starTex, new Vector2(118 + (i % 5) * 188 + offset.X + midVector2.X, 288 + (i / 5) * 186), Color.White, 6);
                 }
                 if (levelStar[startlevel + i] > 2)
                 {
-                    DrawHelper.AddDrawTex(starTex, new Vector2(174 + (i % 5) * 188 + offest.X + midVector2.X, 264 + (i / 5) * 186), Color.White, 6);
+                    DrawHelper.AddDrawTex(starTex, new Vector2(174 + (i % 5) * 188 + offset.X + midVector2.X, 264 + (i / 5) * 186), Color.White, 6);
                 }
             }
         }

@@ -12,7 +12,7 @@ namespace testBallGame1
     /// </summary>
     class ChooseStageMuen
     {
-        Texture2D meskTex;
+        Texture2D maskTex;
         Texture2D tableNameTex;
         Texture2D bgTex;
         Texture2D pointTex;
@@ -61,7 +61,7 @@ namespace testBallGame1
         public ChooseStageMuen()
         {
             
-            meskTex = Tex2DManager.GetTex2D("chooseStageMask");
+            maskTex = Tex2DManager.GetTex2D("chooseStageMask");
             tableNameTex = Tex2DManager.GetTex2D("tableName");
             bgTex = Tex2DManager.GetTex2D("chooseStageBg");
             pointTex = Tex2DManager.GetTex2D("chooseStagePoint");
@@ -214,7 +214,7 @@ namespace testBallGame1
 
             DrawHelper.AddDrawTex(backTex, new Vector2(854, 615), Color.White, 4);
 
-            DrawHelper.AddDrawTex(meskTex, Vector2.Zero, Color.White, 20);
+            DrawHelper.AddDrawTex(maskTex, Vector2.Zero, Color.White, 20);
 
         }
 

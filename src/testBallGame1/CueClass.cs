@@ -27,7 +27,7 @@ namespace testBallGame1
         MouseButtonRect mbr = new MouseButtonRect();
 
         ///<summary>球杆的x方向向量</summary>
-        public Vector2 lenght = Vector2.Zero;
+        public Vector2 length = Vector2.Zero;
 
 
         float Atime = 0;
@@ -50,13 +50,13 @@ namespace testBallGame1
                 // During the 1100 ms wind-up the cue pulls back up to 200 px along its aim.
                 if (Atime > 0 && Atime <= 1500)
                 {
-                    angleVect = Vector2.Normalize(lenght) * Atime / 1000.0f * -200;
+                    angleVect = Vector2.Normalize(length) * Atime / 1000.0f * -200;
                 }
                 // After 1000 ms the pull-back is overwritten by a snap forward that runs from 200
                 // px back to 0 in 100 ms.
                 if (Atime > 1000)
                 {
-                    angleVect = Vector2.Normalize(lenght) * (1 - (Atime - 1000) / 100) * -200;
+                    angleVect = Vector2.Normalize(length) * (1 - (Atime - 1000) / 100) * -200;
                 }
                 DrawHelper.AddDrawTex(cueTex, cuepos + angleVect, new Rectangle(0, 0, 586, 29), Color.White, cueAngle, new Vector2(0, 14.5f), 1.0f, SpriteEffects.None, 15);
             }
@@ -91,7 +91,7 @@ namespace testBallGame1
             }
         }
 
-        public void UpDate(GameTime gameTime, ballClass whtieBall, List<ballClass> BallList, List<PropBall> propBallList)
+        public void UpDate(GameTime gameTime, ballClass whiteBall, List<ballClass> BallList, List<PropBall> propBallList)
         {
             if (cueType == 0 || cueType == 1)
             {
@@ -115,15 +115,15 @@ namespace testBallGame1
                 }
 
                 endPos = oldMousePos;
-                cuepos = whtieBall.pos;
-                lenght = endPos - cuepos;
+                cuepos = whiteBall.pos;
+                length = endPos - cuepos;
 
                 // A mouse exactly on the white ball would give a zero vector that cannot be
                 // normalised; a unit downward aim is used instead.
-                if (lenght.Length() == 0)
+                if (length.Length() == 0)
                 {
-                    lenght = new Vector2(0, 1);
-                    endPos = lenght + cuepos;
+                    length = new Vector2(0, 1);
+                    endPos = length + cuepos;
                 }
 
                 if (cueType == 0)//自动状态 轰杆
@@ -133,11 +133,11 @@ namespace testBallGame1
                     //找瞄准线上离白球最近的球
                     foreach (ballClass b in BallList)
                     {
-                        if (b == whtieBall || !b.islive)
+                        if (b == whiteBall || !b.islive)
                         {
                             continue;
                         }
-                        Vector2 WtoB = b.pos - whtieBall.pos;
+                        Vector2 WtoB = b.pos - whiteBall.pos;
 
                         // minDis shrinks with each hit, so later balls further than the nearest
                         // hit so far are skipped.
@@ -145,7 +145,7 @@ namespace testBallGame1
                         {
                             continue;
                         }
-                        float angle = Vector2Helper.GetAngleBetweenVectors(WtoB, lenght);
+                        float angle = Vector2Helper.GetAngleBetweenVectors(WtoB, length);
                         if (angle < 0)
                             angle += (float)Math.PI * 2;
 
@@ -157,12 +157,12 @@ namespace testBallGame1
 
                         // 23 is the centre distance at contact; endPos becomes the white ball's
                         // centre when it touches b.
-                        if (Vector2Helper.DistanceToLine(b.pos, whtieBall.pos, endPos) <= 23)
+                        if (Vector2Helper.DistanceToLine(b.pos, whiteBall.pos, endPos) <= 23)
                         {
-                            Vector2 A1 = Vector2.Normalize(lenght) * WtoB.Length() + cuepos;
+                            Vector2 A1 = Vector2.Normalize(length) * WtoB.Length() + cuepos;
                             Vector2Helper.GetPosInLineWithInPosAndInDistance(cuepos, A1, b.pos, 23, out endPos);
 
-                            lenght = endPos - cuepos;
+                            length = endPos - cuepos;
                             minDis = WtoB.Length();
                             collectBallV = b.pos - endPos;
                         }
@@ -170,16 +170,16 @@ namespace testBallGame1
 
                     //找瞄准线上离白球最近的道具
                     float minPDis = 10000;
-                    Vector2 longLenght = new Vector2(10000, 0);
+                    Vector2 longLength = new Vector2(10000, 0);
                     Vector2 tempEndPos = new Vector2(0, 0);
                     foreach (PropBall pb in propBallList)
                     {
-                        Vector2 WtoPB = pb.Pos - whtieBall.pos;
+                        Vector2 WtoPB = pb.Pos - whiteBall.pos;
                         if (WtoPB.Length() > minPDis)
                         {
                             continue;
                         }
-                        float angle = Vector2Helper.GetAngleBetweenVectors(WtoPB, lenght);
+                        float angle = Vector2Helper.GetAngleBetweenVectors(WtoPB, length);
                         if (angle < 0)
                             angle += (float)Math.PI * 2;
 
@@ -188,21 +188,21 @@ namespace testBallGame1
                             continue;
                         }
 
-                        if (Vector2Helper.DistanceToLine(pb.Pos, whtieBall.pos, endPos) <= pb.Range + whtieBall.range)
+                        if (Vector2Helper.DistanceToLine(pb.Pos, whiteBall.pos, endPos) <= pb.Range + whiteBall.range)
                         {
-                            Vector2 A1 = Vector2.Normalize(lenght) * WtoPB.Length() + cuepos;
-                            Vector2Helper.GetPosInLineWithInPosAndInDistance(cuepos, A1, pb.Pos, (int)(pb.Range + whtieBall.range), out tempEndPos);
+                            Vector2 A1 = Vector2.Normalize(length) * WtoPB.Length() + cuepos;
+                            Vector2Helper.GetPosInLineWithInPosAndInDistance(cuepos, A1, pb.Pos, (int)(pb.Range + whiteBall.range), out tempEndPos);
 
-                            longLenght = tempEndPos - cuepos;
+                            longLength = tempEndPos - cuepos;
                             minPDis = WtoPB.Length();
                         }
                     }
 
                     // A power-up closer than the first ball takes the aim, and the ball's
                     // deflection guide is cleared.
-                    if (longLenght.Length() < lenght.Length())
+                    if (longLength.Length() < length.Length())
                     {
-                        lenght = longLenght;
+                        length = longLength;
                         collectBallV = Vector2.Zero;
                         endPos = tempEndPos;
                     }
@@ -221,48 +221,48 @@ namespace testBallGame1
                         }
                         if (endPos.Y < tableRect.Y)
                         {
-                            if (lenght.Y >= 0)
-                                lenght.Y = -1.0f;
-                            // Scales lenght so its Y reaches the cushion exactly; the sign is
+                            if (length.Y >= 0)
+                                length.Y = -1.0f;
+                            // Scales length so its Y reaches the cushion exactly; the sign is
                             // forced first so the division cannot be zero or flip direction.
-                            lenght = (lenght.Y - (endPos.Y - tableRect.Y)) / lenght.Y * lenght;
-                            endPos = lenght + cuepos;
+                            length = (length.Y - (endPos.Y - tableRect.Y)) / length.Y * length;
+                            endPos = length + cuepos;
                             continue;
                         }
                         if (endPos.Y > tableRect.Y + tableRect.Height)
                         {
-                            if (lenght.Y <= 0)
-                                lenght.Y = 1.0f;
-                            lenght = (lenght.Y - (endPos.Y - tableRect.Y - tableRect.Height)) / lenght.Y * lenght;
-                            endPos = lenght + cuepos;
+                            if (length.Y <= 0)
+                                length.Y = 1.0f;
+                            length = (length.Y - (endPos.Y - tableRect.Y - tableRect.Height)) / length.Y * length;
+                            endPos = length + cuepos;
                             continue;
                         }
                         if (endPos.X < tableRect.X)
                         {
-                            if (lenght.X >= 0)
-                                lenght.X = -1.0f;
-                            lenght = (lenght.X - (endPos.X - tableRect.X)) / lenght.X * lenght;
-                            endPos = lenght + cuepos;
+                            if (length.X >= 0)
+                                length.X = -1.0f;
+                            length = (length.X - (endPos.X - tableRect.X)) / length.X * length;
+                            endPos = length + cuepos;
                             continue;
                         }
                         if (endPos.X > tableRect.X + tableRect.Width)
                         {
-                            if (lenght.X <= 0)
-                                lenght.X = 1.0f;
-                            lenght = (lenght.X - (endPos.X - tableRect.X - tableRect.Width)) / lenght.X * lenght;
-                            endPos = lenght + cuepos;
+                            if (length.X <= 0)
+                                length.X = 1.0f;
+                            length = (length.X - (endPos.X - tableRect.X - tableRect.Width)) / length.X * length;
+                            endPos = length + cuepos;
                             continue;
                         }
                     }
                 }
 
-                cueAngle = Vector2Helper.GetAngleBetweenVectors(lenght, new Vector2(-1, 0));
+                cueAngle = Vector2Helper.GetAngleBetweenVectors(length, new Vector2(-1, 0));
                 // Angle to (-1, 0) is unsigned, so aims pointing down are mirrored into the 0 to
                 // 2π range.
-                if (lenght.Y > 0)
+                if (length.Y > 0)
                     cueAngle = (float)Math.PI * 2 - cueAngle;
                 // Pulls the cue tip 12 px back from the white ball centre along the aim.
-                cuepos += Vector2.Normalize(lenght) * -12;
+                cuepos += Vector2.Normalize(length) * -12;
             }
             else if (cueType == 2)
             {

@@ -158,12 +158,12 @@ namespace testBallGame1
                 float.TryParse(ssi, out v2.Y);
                 //ctype
                 NetHelper.CutStringInCharPos(temp, ',', out ssi, out temp);
-                int ctpye;
-                int.TryParse(ssi, out ctpye);
-                ballClass bc = new ballClass(v2, ctpye);
+                int ctype;
+                int.TryParse(ssi, out ctype);
+                ballClass bc = new ballClass(v2, ctype);
                 // Type 0 marks the cue ball. If several balls have type 0, the last one wins. If
                 // there are none, whiteBall keeps the value from the previous level.
-                if (ctpye == 0)
+                if (ctype == 0)
                 {
                     whiteBall = bc;
                 }
@@ -185,9 +185,9 @@ namespace testBallGame1
                 float.TryParse(ssi, out v2.Y);
                 //ctype
                 NetHelper.CutStringInCharPos(temp, ',', out ssi, out temp);
-                int ctpye;
-                int.TryParse(ssi, out ctpye);
-                PropBall pb = new PropBall(ctpye, v2);
+                int ctype;
+                int.TryParse(ssi, out ctype);
+                PropBall pb = new PropBall(ctype, v2);
                 propBallList.Add(pb);
             }
 
@@ -309,8 +309,8 @@ namespace testBallGame1
                 //球被击
                 SoundManager.PlaySound("Hit02");
                 // Shot speed is the cue direction times power times 840. Normalize yields NaN when
-                // cue.lenght is zero.
-                whiteBall.SetSpeed(Vector2.Normalize(cue.lenght) * lmenu.power * 840);
+                // cue.length is zero.
+                whiteBall.SetSpeed(Vector2.Normalize(cue.length) * lmenu.power * 840);
                 myType = LevelType.L_BALLMOVE;
                 // Per-shot flags are reset here, and DoingLevelCompute reads them once every ball
                 // has stopped.

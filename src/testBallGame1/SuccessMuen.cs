@@ -225,7 +225,7 @@ namespace testBallGame1
         /// Stores the level's results, works out its star count and restarts the count-up; call it
         /// before each results screen.
         /// </summary>
-        public void Init(int curLevelNum, int life, int combe, int scroe, int numOfBall)
+        public void Init(int curLevelNum, int life, int combe, int score, int numOfBall)
         {
             passTime = 0;
             curType = 0;
@@ -246,7 +246,7 @@ namespace testBallGame1
             {
                 starNum++;
             }
-            if (scroe >= (numOfBall + 1) * (int)numOfBall * 0.5f * 0.6f * 100)
+            if (score >= (numOfBall + 1) * (int)numOfBall * 0.5f * 0.6f * 100)
             {
                 starNum++;
             }
@@ -263,7 +263,7 @@ namespace testBallGame1
             showScoreNum = 0;
             lifeNum = life;
             combeNum = combe;
-            scoreNum = scroe;
+            scoreNum = score;
 
             star1.X = -200;
             star2.X = -200;

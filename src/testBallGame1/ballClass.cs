@@ -30,7 +30,7 @@ namespace testBallGame1
 
         public bool islive;
         public bool isMove;
-        public float moveLenght;
+        public float moveLength;
 
         public float range;
         public float halfSize;
@@ -63,7 +63,7 @@ namespace testBallGame1
             speed = s_speed = Vector2.Zero;
             subSpeed = 2.5f;
             isMove = false;
-            moveLenght = 0;
+            moveLength = 0;
             islive = true;
             range = 11.5f;
             halfSize = 15f;
@@ -93,12 +93,12 @@ namespace testBallGame1
 
             // This is the distance since the last Move, and it includes any push a collision
             // applied in between.
-            moveLenght = (oldpos - pos).Length();
+            moveLength = (oldpos - pos).Length();
            
             // Friction grows with distance covered, so speed decays by a fixed fraction. At 1000
             // and 16 ms the ball moves 16 and loses 16/10*2.5 = 4. Apart from collision pushes,
             // one frame removes under a quarter of the speed and never reverses it.
-            speed -= (moveLenght / 10f) * subSpeed * Vector2.Normalize(speed);
+            speed -= (moveLength / 10f) * subSpeed * Vector2.Normalize(speed);
 
             // Below 5 the ball stops, so Move is not called again with a zero speed to normalize.
             if (speed.Length() <= 5f)
@@ -374,7 +374,7 @@ namespace testBallGame1
         public Vector2 pos = Vector2.Zero;
         public float range = 1f;
         float time = 0;
-        float ahple = 0;
+        float alpha = 0;
 
         public bool isMove = false;
 
@@ -405,16 +405,16 @@ namespace testBallGame1
                 }
                 if (time < 1500)
                 {
-                    ahple = time / 1500;
+                    alpha = time / 1500;
                 }
                 else
                 {
-                    ahple = 1 - (time - 1500) / 1500;
+                    alpha = 1 - (time - 1500) / 1500;
                 }
             }
             else 
             {
-                ahple =1 ;
+                alpha =1 ;
             }
         }
 
@@ -425,7 +425,7 @@ namespace testBallGame1
             // The 62x62 source with origin 31,31 centres the texture on pos.
             DrawHelper.AddDrawTex(drawTex, pos,
                 new Rectangle(0, 0, 62, 62),
-                new Color(Color.White, ahple), 0f,
+                new Color(Color.White, alpha), 0f,
                 new Vector2(31, 31), 1f, SpriteEffects.None, 2);
         }
 

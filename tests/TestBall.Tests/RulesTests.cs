@@ -41,7 +41,7 @@ namespace TestBall.Tests
         public void Shoot(float x, float y, float power)
         {
             var cue = (CueClass)Field("cue");
-            cue.lenght = new Vector2(x, y) - CueBall.pos;
+            cue.length = new Vector2(x, y) - CueBall.pos;
             cue.cueType = 3;
             Menu.power = power;
             Level.UpDate(Frame);

@@ -142,7 +142,7 @@ namespace XnaGraphicEngine.Helpers
         }
 
         public static void AddDrawTex(Texture2D tex, Vector2 dpos, Rectangle? sRect, Color color,
-                                      float angle, Vector2 rPos, float sacle, SpriteEffects eff, int level)
+                                      float angle, Vector2 rPos, float scale, SpriteEffects eff, int level)
         {
             DrawTex2DNode node = GetNewNode();
             node.drawType = 6;
@@ -152,14 +152,14 @@ namespace XnaGraphicEngine.Helpers
             node.color = color;
             node.angle = angle;
             node.rotationMid = rPos;
-            node.sacle = sacle;
+            node.scale = scale;
             node.eff = eff;
             node.drawLevel = level;
             ChangeDrawTexNode(node);
         }
 
         public static void AddDrawTex(Texture2D tex, Vector2 dpos, Rectangle? sRect, Color color,
-                                      float angle, Vector2 rPos, Vector2 sacle, SpriteEffects eff, int level)
+                                      float angle, Vector2 rPos, Vector2 scale, SpriteEffects eff, int level)
         {
             DrawTex2DNode node = GetNewNode();
             node.drawType = 7;
@@ -169,7 +169,7 @@ namespace XnaGraphicEngine.Helpers
             node.color = color;
             node.angle = angle;
             node.rotationMid = rPos;
-            node.v2Sacle = sacle;
+            node.v2Scale = scale;
             node.eff = eff;
             node.drawLevel = level;
             ChangeDrawTexNode(node);

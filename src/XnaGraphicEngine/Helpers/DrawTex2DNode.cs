@@ -19,8 +19,8 @@ namespace XnaGraphicEngine.Helpers
         public Rectangle? sourRect = null;
         public float angle;
         public Vector2 rotationMid = Vector2.Zero;
-        public float sacle = 1f;
-        public Vector2 v2Sacle=new Vector2(1f,1f);
+        public float scale = 1f;
+        public Vector2 v2Scale=new Vector2(1f,1f);
         public SpriteEffects eff;
         public Color color = Color.White;
 
@@ -57,11 +57,11 @@ namespace XnaGraphicEngine.Helpers
                     break;
                 case 6:
                     spriteBatch.Draw(tex, destPos, sourRect, color,
-                    angle, rotationMid, sacle, eff, 0);
+                    angle, rotationMid, scale, eff, 0);
                     break;
                 case 7:
                     spriteBatch.Draw(tex, destPos, sourRect, color,
-                   angle, rotationMid, v2Sacle, eff, 0);
+                   angle, rotationMid, v2Scale, eff, 0);
                     break;
                 case 8:
                     spriteBatch.DrawString(font, text, destPos,color);
@@ -128,14 +128,14 @@ namespace XnaGraphicEngine.Helpers
                         Rectangle re6 = new Rectangle((int)destPos.X, (int)destPos.Y, (sourRect ?? tex.Bounds).Width, (sourRect ?? tex.Bounds).Height);
                         if (Cam.Intersects(re6))
                         {
-                            spriteBatch.Draw(tex, destPos - new Vector2(Cam.X, Cam.Y), sourRect, color, angle, rotationMid, sacle, eff, 0f);
+                            spriteBatch.Draw(tex, destPos - new Vector2(Cam.X, Cam.Y), sourRect, color, angle, rotationMid, scale, eff, 0f);
                         }
                     break;
                 case 7:
                         Rectangle re7 = new Rectangle((int)destPos.X, (int)destPos.Y, (sourRect ?? tex.Bounds).Width, (sourRect ?? tex.Bounds).Height);
                         if (Cam.Intersects(re7))
                         {
-                            spriteBatch.Draw(tex, destPos - new Vector2(Cam.X, Cam.Y), sourRect, color, angle, rotationMid, v2Sacle, eff, 0f);
+                            spriteBatch.Draw(tex, destPos - new Vector2(Cam.X, Cam.Y), sourRect, color, angle, rotationMid, v2Scale, eff, 0f);
                         }
                     break;
                 case 8:

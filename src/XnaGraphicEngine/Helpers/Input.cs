@@ -73,17 +73,17 @@ namespace XnaGraphicEngine.Helpers
         {
             // The offset is truncated toward zero on each axis, so 100.7 becomes 100.
             // GetMousePosV2 keeps the fraction.
-            return new Point(now_mouseState.X + (int)leftTopOffest.X, now_mouseState.Y + (int)leftTopOffest.Y);
+            return new Point(now_mouseState.X + (int)leftTopOffset.X, now_mouseState.Y + (int)leftTopOffset.Y);
         }
         static public Vector2 GetMousePosV2()
         {
-            return new Vector2(now_mouseState.X, now_mouseState.Y) + leftTopOffest;
+            return new Vector2(now_mouseState.X, now_mouseState.Y) + leftTopOffset;
         }
         static public void SetMousePos(Point pos)
         {
             // This is the inverse of GetMousePos: the given position is in offset space and is
             // converted back to window coordinates.
-            Mouse.SetPosition(pos.X - (int)leftTopOffest.X, pos.Y - (int)leftTopOffest.Y);
+            Mouse.SetPosition(pos.X - (int)leftTopOffset.X, pos.Y - (int)leftTopOffset.Y);
         }
         static public Point GetMouseMove()
         {
@@ -101,8 +101,8 @@ namespace XnaGraphicEngine.Helpers
         {
             // Left and top edges are inclusive, right and bottom exclusive. The offset is added
             // here without truncation.
-            if (now_mouseState.X + leftTopOffest.X >= rect.X && now_mouseState.Y + leftTopOffest.Y >= rect.Y &&
-                now_mouseState.X + leftTopOffest.X < rect.Right && now_mouseState.Y + leftTopOffest.Y < rect.Bottom)
+            if (now_mouseState.X + leftTopOffset.X >= rect.X && now_mouseState.Y + leftTopOffset.Y >= rect.Y &&
+                now_mouseState.X + leftTopOffset.X < rect.Right && now_mouseState.Y + leftTopOffset.Y < rect.Bottom)
                 return true;
             return false;
         }
@@ -323,7 +323,7 @@ namespace XnaGraphicEngine.Helpers
         {
             // The parameterless overload clears any camera offset left by an earlier
             // Update(campos) call.
-            leftTopOffest = Vector2.Zero;
+            leftTopOffset = Vector2.Zero;
             old_keyboardState = now_keyboardState;
             now_keyboardState = Keyboard.GetState();
             old_mouseState = now_mouseState;
@@ -351,7 +351,7 @@ namespace XnaGraphicEngine.Helpers
         {
             // campos shifts every reported mouse position. For example, offset (100, 50) and
             // window position (10, 20) give GetMousePos (110, 70).
-            leftTopOffest = campos;
+            leftTopOffset = campos;
             old_keyboardState = now_keyboardState;
             now_keyboardState = Keyboard.GetState();
             old_mouseState = now_mouseState;
@@ -363,7 +363,7 @@ namespace XnaGraphicEngine.Helpers
             int testLevel = 0;
             foreach (MouseButtonRect mbr in testRectList)
             {
-                // GetMousePos reads leftTopOffest, so the offset and the mouse state must be
+                // GetMousePos reads leftTopOffset, so the offset and the mouse state must be
                 // assigned above before this loop.
                 if (mbr.level >= testLevel && mbr.rect.Contains(GetMousePos()))
                 {
@@ -385,7 +385,7 @@ namespace XnaGraphicEngine.Helpers
         static KeyboardState now_keyboardState = Keyboard.GetState();
         static KeyboardState old_keyboardState = Keyboard.GetState();
 
-        static Vector2 leftTopOffest = Vector2.Zero;
+        static Vector2 leftTopOffset = Vector2.Zero;
         static List<MouseButtonRect> testRectList = new List<MouseButtonRect>();
         static MouseButtonRect nowMouseInRect = null;
         static MouseButtonRect nullMBR = new MouseButtonRect();

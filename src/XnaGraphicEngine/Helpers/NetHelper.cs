@@ -29,7 +29,7 @@ namespace XnaGraphicEngine.Helpers
         /// <summary>
         /// 网络是否出错
         /// </summary>
-        static bool bNetHasEorrer = false;
+        static bool bNetHasError = false;
 
         /// <summary>
         /// 是否初始化
@@ -67,7 +67,7 @@ namespace XnaGraphicEngine.Helpers
             }
             catch (Exception)
             {
-                bNetHasEorrer = true;
+                bNetHasError = true;
                 return false;
             }
             return true;
@@ -98,7 +98,7 @@ namespace XnaGraphicEngine.Helpers
             }
             catch (Exception)
             {
-                bNetHasEorrer = true;
+                bNetHasError = true;
                 return false;
             }
             // The path head is replaced only after the lookup succeeds. On failure it keeps its
@@ -116,7 +116,7 @@ namespace XnaGraphicEngine.Helpers
         public static int CreateTcpClient(String name, String ip, int port)
         {
             if (!bNetHelperHasInit) { Init(); }
-            if (bNetHasEorrer) { return 2; }
+            if (bNetHasError) { return 2; }
             if (GetTcpClientByName(name) != null) { return 1; }
             TcpClientClass newTU = new TcpClientClass(name, ip, port);
             // A client that fails to link is not kept, so the same name can be tried again.
@@ -136,7 +136,7 @@ namespace XnaGraphicEngine.Helpers
         public static int CreateTcpServer(String name, int port, int iListenerNum)
         {
             if (!bNetHelperHasInit) { Init(); }
-            if (bNetHasEorrer) { return 2; }
+            if (bNetHasError) { return 2; }
             if (GetTcpServerByName(name) != null) { return 1; }
             // The server is given the address chosen in Init, which can be null when no address
             // was found.
@@ -158,7 +158,7 @@ namespace XnaGraphicEngine.Helpers
         public static int CreateUdpClient(String name, int inport,int outport,int groupNum)
         {
             if (!bNetHelperHasInit) { Init(); }
-            if (bNetHasEorrer) { return 2; }
+            if (bNetHasError) { return 2; }
             if (GetUdpClientByName(name) != null) { return 1; }
             UdpClientClass newUC = new UdpClientClass(name, inport,outport,groupNum);
             if (newUC.IsOK)
@@ -174,7 +174,7 @@ namespace XnaGraphicEngine.Helpers
         /// </summary>
         public static void UpDate(GameTime gameTime)
         {
-            // Servers are only updated here and never dropped. Only OffTcpSerevr removes them.
+            // Servers are only updated here and never dropped. Only OffTcpServer removes them.
             foreach (TcpServerClass ts in tcpServerList)
             {
                 ts.UpDate(gameTime);
@@ -282,7 +282,7 @@ namespace XnaGraphicEngine.Helpers
         /// <summary>
         /// 关闭一个TcpServer
         /// </summary>
-        public static void OffTcpSerevr(String name)
+        public static void OffTcpServer(String name)
         {
             TcpServerClass ts = GetTcpServerByName(name);
             if (ts != null)

@@ -163,7 +163,7 @@ namespace XnaGraphicEngine.Helpers
         /// far, or CreatePerspectiveFieldOfView throws.
         /// </summary>
         private float cameraNearClip;
-        public float CameraNearCilp
+        public float CameraNearClip
         {
             get
             {
@@ -231,7 +231,7 @@ namespace XnaGraphicEngine.Helpers
                 cameraProjection, cameraNearClip, cameraFarClip);
         }
         //初始化所有参数
-        public SimpleCamera(float inWideAngle,float inProjecion,float inNearCilp,float inFarClip)
+        public SimpleCamera(float inWideAngle,float inProjection,float inNearClip,float inFarClip)
         {
             cameraPos = new Vector3(0, 10, -10);
             cameraLookAtPos = new Vector3(0, 10, 0);
@@ -240,8 +240,8 @@ namespace XnaGraphicEngine.Helpers
             cameraRight = Vector3.Normalize(Vector3.Cross(cameraDir, cameraUp));
             cameraUp = Vector3.Normalize(Vector3.Cross(cameraRight, cameraDir));
             cameraWideAngle=inWideAngle;
-            cameraProjection = inProjecion;
-            cameraNearClip = inNearCilp;
+            cameraProjection = inProjection;
+            cameraNearClip = inNearClip;
             cameraFarClip = inFarClip;
             cameraViewMatrix = Matrix.CreateLookAt(cameraPos,
                 cameraLookAtPos, cameraUp);
@@ -260,43 +260,43 @@ namespace XnaGraphicEngine.Helpers
             cameraRight = op1.CameraRight;
             cameraWideAngle = op1.CameraWideAngle;
             cameraProjection = op1.CameraProjection;
-            cameraNearClip = op1.CameraNearCilp;
+            cameraNearClip = op1.CameraNearClip;
             cameraFarClip = op1.CameraFarClip;
             cameraViewMatrix = op1.CameraViewMatrix;
             cameraProjectionMatrix = op1.CameraProjectionMatrix;
         }
 
         //摄影机移动
-        public void Move(Vector3 lenght)
+        public void Move(Vector3 length)
         {
-            cameraPos += lenght;
-            cameraLookAtPos += lenght;
+            cameraPos += length;
+            cameraLookAtPos += length;
             cameraViewMatrix = Matrix.CreateLookAt(cameraPos,
                 cameraLookAtPos, cameraUp);
         }
         //沿摄影机方向移动
-        public void MoveAlongDir(float lenght)
+        public void MoveAlongDir(float length)
         {
             // The direction is normalized so the step equals the given length whatever the
             // distance to the look-at point.
-            cameraPos += Vector3.Normalize(cameraDir) * lenght;
-            cameraLookAtPos += Vector3.Normalize(cameraDir) * lenght;
+            cameraPos += Vector3.Normalize(cameraDir) * length;
+            cameraLookAtPos += Vector3.Normalize(cameraDir) * length;
             cameraViewMatrix = Matrix.CreateLookAt(cameraPos,
                 cameraLookAtPos, cameraUp);
         }
         //沿摄影机上方向移动
-        public void MoveAlongUp(float lenght)
+        public void MoveAlongUp(float length)
         {
-            cameraPos += Vector3.Normalize(cameraUp) * lenght;
-            cameraLookAtPos += Vector3.Normalize(cameraUp) * lenght;
+            cameraPos += Vector3.Normalize(cameraUp) * length;
+            cameraLookAtPos += Vector3.Normalize(cameraUp) * length;
             cameraViewMatrix = Matrix.CreateLookAt(cameraPos,
                 cameraLookAtPos, cameraUp);
         }
         //沿摄影机右方向移动
-        public void MoveAlongRight(float lenght)
+        public void MoveAlongRight(float length)
         {
-            cameraPos += Vector3.Normalize(cameraRight) * lenght;
-            cameraLookAtPos += Vector3.Normalize(cameraRight) * lenght;
+            cameraPos += Vector3.Normalize(cameraRight) * length;
+            cameraLookAtPos += Vector3.Normalize(cameraRight) * length;
             cameraViewMatrix = Matrix.CreateLookAt(cameraPos,
                 cameraLookAtPos, cameraUp);
         }

@@ -10,17 +10,17 @@ namespace XnaGraphicEngine.Helpers
     /// </summary>
     class SoundManager
     {
-        private static AudioEngine andioEngine = null;
+        private static AudioEngine audioEngine = null;
         private static WaveBank waveBank = null;
         private static SoundBank soundBank = null;
         private static Cue curBGSound = null;
         private static List<Cue> playingCue = new List<Cue>();
 
-        public static void Init(string strAndioEngine, string strWaveBank, string strSoundBank)
+        public static void Init(string strAudioEngine, string strWaveBank, string strSoundBank)
         {
-            andioEngine = new AudioEngine(strAndioEngine);
-            waveBank = new WaveBank(andioEngine, strWaveBank);
-            soundBank = new SoundBank(andioEngine, strSoundBank);
+            audioEngine = new AudioEngine(strAudioEngine);
+            waveBank = new WaveBank(audioEngine, strWaveBank);
+            soundBank = new SoundBank(audioEngine, strSoundBank);
             playingCue.Clear();
         }
         private static float fAllSoundVolume = 1;
@@ -30,11 +30,11 @@ namespace XnaGraphicEngine.Helpers
             set
             {
                 // Negative volumes, and calls made before Init, are ignored without notice.
-                if (value < 0 || andioEngine == null)
+                if (value < 0 || audioEngine == null)
                     return;
                 fAllSoundVolume = value;
 
-                andioEngine.GetCategory("Default").SetVolume(value);
+                audioEngine.GetCategory("Default").SetVolume(value);
             }
         }
 
@@ -52,7 +52,7 @@ namespace XnaGraphicEngine.Helpers
         /// Plays a sound only if no cue with that name is still playing. Finished cues are pruned
         /// first so the list does not grow.
         /// </summary>
-        public static void PlaySoundOnes(string name)
+        public static void PlaySoundOnce(string name)
         {
             if (soundBank == null)
                 return;
