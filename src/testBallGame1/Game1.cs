@@ -30,7 +30,7 @@ namespace testBallGame1
         /// <summary>
         /// One entry per level for 150 levels, which the game numbers as pick + stage * 30. These
         /// same array objects are handed to ChooseLevelMuen and SuccessMuen, so they are filled in
-        /// place (LoadLevelDate writes through out) and must not be replaced with new arrays.
+        /// place (LoadLevelData writes through out) and must not be replaced with new arrays.
         /// </summary>
         int[] levelLock = new int[150];
         int[] levelStar = new int[150];
@@ -194,7 +194,7 @@ namespace testBallGame1
 
             // This runs after the menus were given the arrays, which works only because loading
             // writes into the existing arrays.
-            LoadLevelDate();
+            LoadLevelData();
 
             leveledit = new LevelEdit();
             leveledit.Init();
@@ -314,7 +314,7 @@ namespace testBallGame1
                                 successUI.Init(chooseLevelUI.lastChoose+chooseStageUI.ChooseStage*30 , level.leftNum, level.maxCombe, level.score, level.numOfBall-1);
 
                                 // save 
-                                SaveLevelDate();
+                                SaveLevelData();
                                 iCurType = 6;
                             }
                             else
@@ -492,36 +492,36 @@ namespace testBallGame1
 
 
 
-        public void SaveLevelDate()
+        public void SaveLevelData()
         {
-            string date = "";
+            string data = "";
             // The map file stores two lines per level, the lock value first and then the star
             // count. Level i is therefore on lines 2i and 2i+1, for 300 lines in all.
             for (int i = 0; i < 150; i++)
             {
-                date += levelLock[i].ToString() + "\n";
-                date += levelStar[i].ToString() + "\n";
+                data += levelLock[i].ToString() + "\n";
+                data += levelStar[i].ToString() + "\n";
             }
 
             // This is a relative path, so it resolves against the working directory; load and save
             // must keep using the same path.
             string path = @"maps\0.map";
 
-            FileHelper.SaveTextFile(path, date);
+            FileHelper.SaveTextFile(path, data);
         }
 
-        public void LoadLevelDate()
+        public void LoadLevelData()
         {
             string path = @"maps\0.map";
 
-            string[] date = FileHelper.GetLines(path);
+            string[] data = FileHelper.GetLines(path);
 
-            // The file needs at least 300 lines, or date[i * 2] throws. A line that is not an
+            // The file needs at least 300 lines, or data[i * 2] throws. A line that is not an
             // integer makes TryParse store 0 for that entry.
             for (int i = 0; i < 150; i++)
             {
-                int.TryParse(date[i * 2], out levelLock[i]);
-                int.TryParse(date[i * 2 + 1], out levelStar[i]);
+                int.TryParse(data[i * 2], out levelLock[i]);
+                int.TryParse(data[i * 2 + 1], out levelStar[i]);
             }
         }
 

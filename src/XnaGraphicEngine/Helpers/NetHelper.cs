@@ -229,7 +229,7 @@ namespace XnaGraphicEngine.Helpers
             // apart from empty data without checking itype.
             if (ts == null) { itype = -1; return ""; }
             itype = 0;
-            return ts.GetNetDate();
+            return ts.GetNetData();
         }
 
          /// <summary>
@@ -240,29 +240,29 @@ namespace XnaGraphicEngine.Helpers
             TcpServerClass ts = GetTcpServerByName(name);
             if (ts == null) { itype = -1; return ""; }
             // Here itype comes from the server's own lookup of the client name.
-            return ts.GetClientNetDate(cname,out itype);
+            return ts.GetClientNetData(cname,out itype);
         }
 
         /// <summary>
         /// 获取TcpClient数据，是否成功查itype
         /// </summary>
-        public static string GetTcpClientNetDate(String name, out int itype)
+        public static string GetTcpClientNetData(String name, out int itype)
         {
             TcpClientClass tc = GetTcpClientByName(name);
             if (tc == null) { itype = -1; return ""; }
             itype = 0;
-            return tc.GetNetDate();
+            return tc.GetNetData();
         }
 
         /// <summary>
         /// 获取UdpClient数据，是否成功查itype
         /// </summary>
-        public static string GetUdpClientNetDate(String name, out int itype)
+        public static string GetUdpClientNetData(String name, out int itype)
         {
             UdpClientClass tc = GetUdpClientByName(name);
             if (tc == null) { itype = -1; return ""; }
             itype = 0;
-            return tc.GetNetDate();
+            return tc.GetNetData();
         }
 
         /// <summary>
@@ -305,25 +305,25 @@ namespace XnaGraphicEngine.Helpers
             udpClientList.Remove(ur);
         }
 
-        public static void TcpClientSendDate(string name, String date)
+        public static void TcpClientSendData(string name, String data)
         {
             TcpClientClass tc = GetTcpClientByName(name);
             // Unknown names are ignored silently.
             if (tc == null) {return;}
-            tc.SetSendData(date);
+            tc.SetSendData(data);
         }
 
-        public static void TcpServerSendDateToAll(string name, String date)
+        public static void TcpServerSendDataToAll(string name, String data)
         {
             TcpServerClass ts = GetTcpServerByName(name);
-            if (ts != null) { ts.SendDateToAll(date); }
+            if (ts != null) { ts.SendDataToAll(data); }
         }
 
-        public static void UdpClientSendDate(string name, String date)
+        public static void UdpClientSendData(string name, String data)
         {
             UdpClientClass ur = GetUdpClientByName(name);
             if (ur == null) { return; }
-            ur.SetSendData(date);
+            ur.SetSendData(data);
         }
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace XnaGraphicEngine.Helpers
         public string clientName = "";
 
         // 缓存的 未被处理的 数据
-        private string tempDate = "";
+        private string tempData = "";
         // 从Session玩家 那获取的 我们closeSocket需要的 数据
         private string getData = "";
         // 向Session玩家 发送的 数据
@@ -90,7 +90,7 @@ namespace XnaGraphicEngine.Helpers
         /// 获得服务器发来的网络数据
         /// </summary>
         /// <returns>数据</returns>
-        public string GetNetDate()
+        public string GetNetData()
         {
             string temp = getData;
             getData = "";
@@ -114,8 +114,8 @@ namespace XnaGraphicEngine.Helpers
                         if (sendData.Length > 0)
                         {
                             sendData = NetHelper.PHead + "^" + sendData;
-                            byte[] date = System.Text.Encoding.ASCII.GetBytes(sendData);
-                            stream.Write(date, 0, date.Length);
+                            byte[] data = System.Text.Encoding.ASCII.GetBytes(sendData);
+                            stream.Write(data, 0, data.Length);
                             sendData = "";
                         }
                     }
@@ -164,8 +164,8 @@ namespace XnaGraphicEngine.Helpers
                     int i = (stream.Read(bytes, 0, bytes.Length));
                     if (i != 0)
                     {
-                        tempDate += System.Text.Encoding.ASCII.GetString(bytes, 0, i);
-                        DisposeReadDate();
+                        tempData += System.Text.Encoding.ASCII.GetString(bytes, 0, i);
+                        DisposeReadData();
                     }
                 }
             }
@@ -182,8 +182,8 @@ namespace XnaGraphicEngine.Helpers
                     if (sendData.Length > 0)
                     {
                         sendData = NetHelper.PHead + "^" + sendData;
-                        byte[] date = System.Text.Encoding.ASCII.GetBytes(sendData);
-                        stream.Write(date, 0, date.Length);
+                        byte[] data = System.Text.Encoding.ASCII.GetBytes(sendData);
+                        stream.Write(data, 0, data.Length);
                         sendData = "";
                     }
                 }
@@ -197,35 +197,35 @@ namespace XnaGraphicEngine.Helpers
         /// <summary>
         /// 处理读取到的数据
         /// </summary>
-        private void DisposeReadDate()
+        private void DisposeReadData()
         {
-            string getteempDate = tempDate;
-            string passDate = "";
-            while (tempDate.Length > 0)
+            string getTempData = tempData;
+            string passData = "";
+            while (tempData.Length > 0)
             {
-                NetHelper.CutStringInCharPos(getteempDate, '^', out passDate, out getteempDate);
-                if (passDate == NetHelper.PHead)
+                NetHelper.CutStringInCharPos(getTempData, '^', out passData, out getTempData);
+                if (passData == NetHelper.PHead)
                 {
                     bNeedFindHead = false;
-                    tempDate = getteempDate;
+                    tempData = getTempData;
                 }
                 else if (!bNeedFindHead)
                 {
-                    int datesize = 0;
-                    int.TryParse(passDate, out datesize);
-                    if (datesize <= 0)
+                    int dataSize = 0;
+                    int.TryParse(passData, out dataSize);
+                    if (dataSize <= 0)
                     {
                         bNeedFindHead = true;
                     }
                     else
                     {
-                        if (getteempDate.Length < datesize)
+                        if (getTempData.Length < dataSize)
                         {
                             return;
                         }
-                        string newData = getteempDate.Substring(0, datesize);
-                        tempDate = getteempDate.Substring(datesize, getteempDate.Length - datesize);
-                        getteempDate = tempDate;
+                        string newData = getTempData.Substring(0, dataSize);
+                        tempData = getTempData.Substring(dataSize, getTempData.Length - dataSize);
+                        getTempData = tempData;
 
                         // heart 是心跳包, over 是通知关闭连接
                         if (newData == "heart^")
@@ -245,7 +245,7 @@ namespace XnaGraphicEngine.Helpers
                 }
                 else
                 {
-                    tempDate = getteempDate;
+                    tempData = getTempData;
                 }
             }
         }
@@ -401,14 +401,14 @@ namespace XnaGraphicEngine.Helpers
             return null;
         }
 
-        public string GetNetDate()
+        public string GetNetData()
         {
             string temp = getData;
             getData = "";
             return temp;
         }
 
-        public string GetClientNetDate(string name,out int itype)
+        public string GetClientNetData(string name,out int itype)
         {
             TcpClientClass getClient = GetTcpClientByName(name);
             if (getClient == null)
@@ -417,7 +417,7 @@ namespace XnaGraphicEngine.Helpers
                 return "";
             }
             itype = 0;
-            return getClient.GetNetDate();
+            return getClient.GetNetData();
         }
         /// <summary>
         /// 关闭
@@ -436,14 +436,14 @@ namespace XnaGraphicEngine.Helpers
         /// <summary>
         /// 向所有客户端发送数据
         /// </summary>
-        /// <param name="date"></param>
-        public void SendDateToAll(string date)
+        /// <param name="data"></param>
+        public void SendDataToAll(string data)
         {
             foreach (TcpClientClass c in clientList)
             {
                 if (c.hasLink)
                 {
-                    c.SetSendData(date);
+                    c.SetSendData(data);
                 }
             }
         }

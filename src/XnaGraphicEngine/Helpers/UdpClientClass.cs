@@ -48,7 +48,7 @@ namespace XnaGraphicEngine.Helpers
         IPEndPoint anyIP = new IPEndPoint(IPAddress.Any, 0);
 
         // 缓存的 未被处理的 数据
-        private string tempDate = "";
+        private string tempData = "";
         // 从Session玩家 那获取的 我们closeSocket需要的 数据
         private string getData = "";
         // 向Session玩家 发送的 数据
@@ -130,8 +130,8 @@ namespace XnaGraphicEngine.Helpers
                 if (sock.Available > 0)
                 {
                     byte[] bytes = sock.Receive(ref anyIP);
-                    tempDate += System.Text.Encoding.ASCII.GetString(bytes, 0, bytes.Length);
-                    DisposeReadDate();
+                    tempData += System.Text.Encoding.ASCII.GetString(bytes, 0, bytes.Length);
+                    DisposeReadData();
                 }
             }
             catch (Exception)
@@ -145,8 +145,8 @@ namespace XnaGraphicEngine.Helpers
                 if (sendData.Length>0)
                 {
                     sendData = NetHelper.PHead + "^" + sendData;
-                    byte[] date = System.Text.Encoding.ASCII.GetBytes(sendData);
-                    sock.Send(date, date.Length, sendIPend);
+                    byte[] data = System.Text.Encoding.ASCII.GetBytes(sendData);
+                    sock.Send(data, data.Length, sendIPend);
                     sendData = "";
                 }
             }
@@ -159,47 +159,47 @@ namespace XnaGraphicEngine.Helpers
         /// <summary>
         /// 处理读取到的数据
         /// </summary>
-        private void DisposeReadDate()
+        private void DisposeReadData()
         {
-            string getteempDate = tempDate;
-            string passDate = "";
-            while (tempDate.Length > 0)
+            string getTempData = tempData;
+            string passData = "";
+            while (tempData.Length > 0)
             {
-                NetHelper.CutStringInCharPos(getteempDate, '^', out passDate, out getteempDate);
-                if (passDate == NetHelper.PHead)
+                NetHelper.CutStringInCharPos(getTempData, '^', out passData, out getTempData);
+                if (passData == NetHelper.PHead)
                 {
                     bNeedFindHead = false;
-                    tempDate = getteempDate;
+                    tempData = getTempData;
                 }
                 else if (!bNeedFindHead)
                 {
-                    int datesize = 0;
-                    int.TryParse(passDate, out datesize);
-                    if (datesize <= 0)
+                    int dataSize = 0;
+                    int.TryParse(passData, out dataSize);
+                    if (dataSize <= 0)
                     {
                         bNeedFindHead = true;
                     }
                     else
                     {
-                        if (getteempDate.Length < datesize)
+                        if (getTempData.Length < dataSize)
                         {
                             return;
                         }
-                        string newData = getteempDate.Substring(0, datesize);
-                        tempDate = getteempDate.Substring(datesize, getteempDate.Length - datesize);
-                        getteempDate = tempDate;
+                        string newData = getTempData.Substring(0, dataSize);
+                        tempData = getTempData.Substring(dataSize, getTempData.Length - dataSize);
+                        getTempData = tempData;
 
                         getData += newData;
                     }
                 }
                 else
                 {
-                    tempDate = getteempDate;
+                    tempData = getTempData;
                 }
             }
         }
 
-        public string GetNetDate()
+        public string GetNetData()
         {
             string temp = getData;
             getData = "";
