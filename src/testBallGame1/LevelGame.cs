@@ -324,17 +324,16 @@ namespace testBallGame1
         private void DoingLevelBallMove(GameTime gameTime)
         {
             cue.UpDate(gameTime, whiteBall, ballList, propBallList);
-            // Despite the name, this is true when no live ball is still moving.
-            bool hasAnyBallMove = true;
+            bool noBallMove = true;
             foreach (ballClass item in ballList)
             {
                 if (item.isMove && item.islive)
                 {
-                    hasAnyBallMove = false;
+                    noBallMove = false;
                     break;
                 }
             }
-            if (hasAnyBallMove)
+            if (noBallMove)
             {
                 myType = LevelType.L_COMPUTE;
                 // The compute pass starts at step 0 each time.
@@ -511,18 +510,18 @@ namespace testBallGame1
                     }
                     else
                     {
-                        bool bo = true; 
+                        bool allBallInHole = true;
                         for (int i = 0; i < ballList.Count; i++)
                         {
                             // The level is won when every live ball except the cue ball has been
                             // potted.
                             if (ballList[i].islive && ballList[i] != whiteBall)
                             {
-                                bo = false;
+                                allBallInHole = false;
                                 break;
                             }
                         }
-                        if (bo)
+                        if (allBallInHole)
                         {
                             tipsBig.SetShowStart(1);
                             levelComputeType = 3;

@@ -587,15 +587,15 @@ namespace testBallGame1
                 time = 300;
 
                 collideBallList.Add(ball);
-                int num = 0;
-                foreach (var obj in collideBallList)
+                int hitNum = 0;
+                foreach (ballClass item in collideBallList)
                 {
-                    if (obj == ball)
+                    if (item == ball)
                     {
-                        num++;
+                        hitNum++;
                     }
                 }
-                if (num > 5)
+                if (hitNum > 5)
                 {
                     ball.SetSpeed((ziZuoYong1 - heZuoYong1 * 1f));
                 }
