@@ -58,7 +58,7 @@ namespace testBallGame1
             graphics.GraphicsDevice.SetRenderTarget(renderTarget2);
             graphics.GraphicsDevice.Clear(Color.Transparent);
 
-            SetBlurEffectParameters(1.0f / (float)renderTarget1.Width, 0);
+            SetBlurEffectParameters(1.0f / renderTarget1.Width, 0);
 
             DrawFullscreenQuad(renderTarget1, renderTarget2.Width, renderTarget2.Height, gaussianBlurEffect,spriteBatch);
             
@@ -69,7 +69,7 @@ namespace testBallGame1
             graphics.GraphicsDevice.SetRenderTarget(renderTarget1);
             graphics.GraphicsDevice.Clear(Color.Transparent);
 
-            SetBlurEffectParameters(0, 1.0f / (float)renderTarget1.Height);
+            SetBlurEffectParameters(0, 1.0f / renderTarget1.Height);
 
             DrawFullscreenQuad(renderTarget2, renderTarget1.Width, renderTarget1.Height,gaussianBlurEffect,spriteBatch);
             

@@ -16,7 +16,7 @@ namespace testBallGame1
         GraphicsDeviceManager graphics;
         SpriteBatch spriteBatch;
         LineManager2D lineManager2D;
-        Microsoft.Xna.Framework.Graphics.Effect lineEffect;
+        Effect lineEffect;
 
         // BGTex
         BGTexClass bgTexC;
@@ -91,7 +91,7 @@ namespace testBallGame1
             // Create a new SpriteBatch, which can be used to draw textures.
             spriteBatch = new SpriteBatch(GraphicsDevice);
 
-            lineEffect = Content.Load<Microsoft.Xna.Framework.Graphics.Effect>(@"LineRendering");
+            lineEffect = Content.Load<Effect>(@"LineRendering");
             lineManager2D = new LineManager2D(graphics.GraphicsDevice
                     , graphics.GraphicsDevice.Viewport.Width
                     , graphics.GraphicsDevice.Viewport.Height, lineEffect);
@@ -172,10 +172,10 @@ namespace testBallGame1
 
             FontManager.AddNewFont("lmenuFont", "lmenuFont");
 
-            bgTexC = new BGTexClass(Content.Load<Microsoft.Xna.Framework.Graphics.Effect>(@"postProcess_Ripple"), graphics);
-            bloomTexC = new BloomTexClass(Content.Load<Microsoft.Xna.Framework.Graphics.Effect>(@"BloomExtract"),
-                Content.Load<Microsoft.Xna.Framework.Graphics.Effect>(@"BloomCombine"),
-                Content.Load<Microsoft.Xna.Framework.Graphics.Effect>(@"GaussianBlur"), graphics);
+            bgTexC = new BGTexClass(Content.Load<Effect>(@"postProcess_Ripple"), graphics);
+            bloomTexC = new BloomTexClass(Content.Load<Effect>(@"BloomExtract"),
+                Content.Load<Effect>(@"BloomCombine"),
+                Content.Load<Effect>(@"GaussianBlur"), graphics);
 
             // 渲染目标
             PresentationParameters pp = graphics.GraphicsDevice.PresentationParameters;
@@ -228,7 +228,7 @@ namespace testBallGame1
                 Exit();
             }
 
-            if (Input.KeyJustPressed(Microsoft.Xna.Framework.Input.Keys.F4))
+            if (Input.KeyJustPressed(Keys.F4))
             {
                 // F4 saves a screenshot from any screen.
                 ScreenshotHelper.MakeScreenshot(GraphicsDevice, "tableBall");
@@ -338,8 +338,7 @@ namespace testBallGame1
                     break;
                 case 4: // paused
                     {
-                        int itemp1 = pausedUI.UpDate(gameTime);
-                        switch (itemp1)
+                        switch (pausedUI.UpDate(gameTime))
                         {
                             // Resume goes back to play without Init, so the game in progress is
                             // kept. Option 2 restarts the same level from scratch.
@@ -362,8 +361,7 @@ namespace testBallGame1
                     break;
                 case 5: //fail
                     {
-                        int itemp1 = failUI.UpDate(gameTime);
-                        switch (itemp1)
+                        switch (failUI.UpDate(gameTime))
                         {
                             case 1:  // again
                                 iCurType = 3;

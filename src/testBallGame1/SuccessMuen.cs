@@ -246,7 +246,7 @@ namespace testBallGame1
             {
                 starNum++;
             }
-            if (score >= (numOfBall + 1) * (int)numOfBall * 0.5f * 0.6f * 100)
+            if (score >= (numOfBall + 1) * numOfBall * 0.5f * 0.6f * 100)
             {
                 starNum++;
             }

@@ -575,7 +575,7 @@ namespace testBallGame1
             // Type 0 reverses the along-centre part at 75%, absorbing a quarter of it.
             if (this.myType == 0)
             {
-                ball.SetSpeed((ziZuoYong1 - heZuoYong1 * 0.75f));
+                ball.SetSpeed(ziZuoYong1 - heZuoYong1 * 0.75f);
                 SoundManager.PlaySound("porpBallS1");
             }
             else
@@ -597,11 +597,11 @@ namespace testBallGame1
                 }
                 if (hitNum > 5)
                 {
-                    ball.SetSpeed((ziZuoYong1 - heZuoYong1 * 1f));
+                    ball.SetSpeed(ziZuoYong1 - heZuoYong1 * 1f);
                 }
                 else
                 {
-                    ball.SetSpeed((ziZuoYong1 - heZuoYong1 * 1.25f));
+                    ball.SetSpeed(ziZuoYong1 - heZuoYong1 * 1.25f);
                 }
 
                

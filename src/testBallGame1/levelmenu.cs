@@ -66,7 +66,7 @@ namespace testBallGame1
             levelS = ilevelS.ToString();
             leftNum = ileft;
             Score = 0;
-            combeNum = 0; ;
+            combeNum = 0;
             maxCombeNum = 0;
         }
 
@@ -107,7 +107,7 @@ namespace testBallGame1
                 DrawHelper.AddDrawTex(leftTex, new Vector2(207 + i * 30 - 15, 623), Color.White,3);
             }
             DrawHelper.AddDrawString(myFont, s_score, new Vector2(844, 622), Color.White,3);
-            DrawHelper.AddDrawString(myFont,"  "+levelM.ToString()+" -- "+levelS.ToString() , new Vector2(844, 665), Color.White,3);
+            DrawHelper.AddDrawString(myFont,"  "+levelM+" -- "+levelS , new Vector2(844, 665), Color.White,3);
         }
     }
 }

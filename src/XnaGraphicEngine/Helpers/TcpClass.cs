@@ -161,7 +161,7 @@ namespace XnaGraphicEngine.Helpers
                 if (stream.DataAvailable)
                 {
                     Byte[] bytes = new Byte[1024];
-                    int i = (stream.Read(bytes, 0, bytes.Length));
+                    int i = stream.Read(bytes, 0, bytes.Length);
                     if (i != 0)
                     {
                         tempData += System.Text.Encoding.ASCII.GetString(bytes, 0, i);

@@ -21,7 +21,7 @@ namespace XnaGraphicEngine.Helpers
             // (2,0) and (0,5) give π/2.
             Vector2 v1 = Vector2.Normalize(vec1);
             Vector2 v2 = Vector2.Normalize(vec2);
-            return (float)Math.Acos((double)MathHelper.Clamp(Vector2.Dot(v1, v2), -1f, 1f));
+            return (float)Math.Acos(MathHelper.Clamp(Vector2.Dot(v1, v2), -1f, 1f));
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ namespace XnaGraphicEngine.Helpers
         {
             Vector3 v1 = linePos2 - linePos1;
             Vector3 v2 = linePos1 - point;
-            return Vector3.Cross(v1, v2).Length() / (v1).Length();
+            return Vector3.Cross(v1, v2).Length() / v1.Length();
         }
 
         public static float SignedDistanceToPlane(Vector3 point, Vector3 planePosition, Vector3 planeNormal)
