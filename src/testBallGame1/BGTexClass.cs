@@ -61,7 +61,7 @@ namespace testBallGame1
            
             postProcessEff.Parameters["fTimer"].SetValue(time);
             // 绘画
-            spriteBatch.Draw(bgTex, new Rectangle(0, 0, 1024, 720), new Color(0, 0, 0, 0));
+            spriteBatch.Draw(bgTex, new Rectangle(0, 0, 1024, 720), Color.Transparent);
             spriteBatch.End();
             graphics.GraphicsDevice.SetRenderTarget(null);
             return renderTarget;

@@ -117,7 +117,7 @@ namespace testBallGame1
 
             // The first sample always has a zero offset.
             sampleWeights[0] = ComputeGaussian(0);
-            sampleOffsets[0] = new Vector2(0);
+            sampleOffsets[0] = Vector2.Zero;
 
             // Maintain a sum of all the weighting values.
             float totalWeights = sampleWeights[0];

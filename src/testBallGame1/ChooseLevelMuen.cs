@@ -137,12 +137,12 @@ namespace testBallGame1
                     break;
                 case 1:
             DrawLevel(pic0, new Vector2(-1024f,0f), curTable * 30 + 0);
-            DrawLevel(pic1, new Vector2(0f, 0f), curTable * 30 + 10);
+            DrawLevel(pic1, Vector2.Zero, curTable * 30 + 10);
             DrawLevel(pic2, new Vector2(1024f, 0f), curTable * 30 + 20);
                     break;
                 case 2:
             DrawLevel(pic1, new Vector2(-1024f, 0f), curTable * 30 + 10);
-            DrawLevel(pic2, new Vector2(0f, 0f), curTable * 30 + 20);
+            DrawLevel(pic2, Vector2.Zero, curTable * 30 + 20);
                     break;
             }
 

@@ -147,7 +147,7 @@ namespace testBallGame1
                         }
                         float angle = Vector2Helper.GetAngleBetweenVectors(WtoB, length);
                         if (angle < 0)
-                            angle += (float)Math.PI * 2;
+                            angle += MathHelper.TwoPi;
 
                         // Balls behind the cue, more than 90 degrees off the aim, are ignored.
                         if (angle > MathHelper.PiOver2 && angle < MathHelper.Pi + MathHelper.PiOver2)
@@ -171,7 +171,7 @@ namespace testBallGame1
                     //找瞄准线上离白球最近的道具
                     float minPDis = 10000;
                     Vector2 longLength = new Vector2(10000, 0);
-                    Vector2 tempEndPos = new Vector2(0, 0);
+                    Vector2 tempEndPos = Vector2.Zero;
                     foreach (PropBall pb in propBallList)
                     {
                         Vector2 WtoPB = pb.Pos - whiteBall.pos;
@@ -181,7 +181,7 @@ namespace testBallGame1
                         }
                         float angle = Vector2Helper.GetAngleBetweenVectors(WtoPB, length);
                         if (angle < 0)
-                            angle += (float)Math.PI * 2;
+                            angle += MathHelper.TwoPi;
 
                         if (angle > MathHelper.PiOver2 && angle < MathHelper.Pi + MathHelper.PiOver2)
                         {
@@ -260,7 +260,7 @@ namespace testBallGame1
                 // Angle to (-1, 0) is unsigned, so aims pointing down are mirrored into the 0 to
                 // 2π range.
                 if (length.Y > 0)
-                    cueAngle = (float)Math.PI * 2 - cueAngle;
+                    cueAngle = MathHelper.TwoPi - cueAngle;
                 // Pulls the cue tip 12 px back from the white ball centre along the aim.
                 cuepos += Vector2.Normalize(length) * -12;
             }

@@ -40,7 +40,7 @@ namespace testBallGame1
 
         public void Draw()
         {
-            DrawHelper.AddDrawTex(bgTex, new Vector2(0f, 0f), Color.White, 2);
+            DrawHelper.AddDrawTex(bgTex, Vector2.Zero, Color.White, 2);
         }
     }
 }

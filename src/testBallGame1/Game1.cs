@@ -417,7 +417,7 @@ namespace testBallGame1
         {
             // The frame starts from transparent black, and the background texture is queued first
             // so that it sits under the UI.
-            GraphicsDevice.Clear(new Color((byte)0, (byte)0, (byte)0, (byte)0));
+            GraphicsDevice.Clear(Color.Transparent);
 
             // bg
             DrawHelper.AddDrawTex(bgTexC.GetDrawBgTex(spriteBatch), Vector2.Zero, Color.White, 0);

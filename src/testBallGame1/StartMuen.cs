@@ -83,10 +83,10 @@ namespace testBallGame1
                     DrawHelper.AddDrawTex(startTex, new Vector2(191, 81), Color.White, 10);
                     break;
                 case 1:
-                    DrawHelper.AddDrawTex(teacherTex, new Vector2(0, 0), Color.White, 10);
+                    DrawHelper.AddDrawTex(teacherTex, Vector2.Zero, Color.White, 10);
                     break;
                 case 2:
-                    DrawHelper.AddDrawTex(takeWordTex, new Vector2(0, 0), Color.White, 10);
+                    DrawHelper.AddDrawTex(takeWordTex, Vector2.Zero, Color.White, 10);
                     break;
                 default:
                     break;

@@ -200,7 +200,7 @@ namespace testBallGame1
 
         public void Draw()
         {
-            DrawHelper.AddDrawTex(bgTex, new Vector2(0, 0), Color.White, 2);
+            DrawHelper.AddDrawTex(bgTex, Vector2.Zero, Color.White, 2);
             DrawNum(showCombeNum, new Vector2(599, 232));
             DrawNum(showLifeNum, new Vector2(599, 306));
             DrawNum(showScoreNum, new Vector2(599, 375));

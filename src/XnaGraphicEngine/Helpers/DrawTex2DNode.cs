@@ -20,7 +20,7 @@ namespace XnaGraphicEngine.Helpers
         public float angle;
         public Vector2 rotationMid = Vector2.Zero;
         public float scale = 1f;
-        public Vector2 v2Scale=new Vector2(1f,1f);
+        public Vector2 v2Scale=Vector2.One;
         public SpriteEffects eff;
         public Color color = Color.White;
 

@@ -203,7 +203,7 @@ namespace XnaGraphicEngine.Helpers
             cameraRight = Vector3.Normalize(Vector3.Cross(cameraDir, cameraUp));
             cameraUp = Vector3.Normalize(Vector3.Cross(cameraRight, cameraDir));
             // Pi / 4 gives a 45 degree vertical field of view.
-            cameraWideAngle = (float)(Math.PI / 4);
+            cameraWideAngle = MathHelper.PiOver4;
             cameraProjection = (float)16 / 9;
             cameraNearClip = 1;
             cameraFarClip = 10000;
@@ -221,7 +221,7 @@ namespace XnaGraphicEngine.Helpers
             cameraDir = cameraLookAtPos - cameraPos;
             cameraRight = Vector3.Normalize(Vector3.Cross(cameraDir, cameraUp));
             cameraUp = Vector3.Normalize(Vector3.Cross(cameraRight, cameraDir));
-            cameraWideAngle = (float)(Math.PI / 4);
+            cameraWideAngle = MathHelper.PiOver4;
             cameraProjection = (float)16 / 9;
             cameraNearClip = 1;
             cameraFarClip = 10000;

@@ -110,7 +110,7 @@ namespace XnaGraphicEngine.Helpers
             float angle = GetAngleBetweenVectors(v, fang1);
             // At or above this angle, obtuse angles included, all of the input goes to the
             // perpendicular part.
-            if (angle >= 1.4207963705062867)
+            if (angle >= MathHelper.PiOver2 - 0.15)
             {
                 //如果向量夹角太大
                 //分量直接给值
