@@ -17,7 +17,7 @@ namespace testBallGame1
         Vector2 cuepos = Vector2.Zero;
         Rectangle tableRect = new Rectangle(73, 76, 878, 452);
         Vector2 endPos = Vector2.Zero;
-        Vector2 collectBallV = Vector2.Zero;
+        Vector2 collideBallV = Vector2.Zero;
         /// <summary>
         /// Values 0 to 3 are named in the comment; 3 advances to 4 once its half-second ends, and
         /// no branch here handles 4.
@@ -76,11 +76,11 @@ namespace testBallGame1
                     DrawHelper.AddDrawTex(pointTex, cuepos + A2B2 * i + A2B2 * 12 - new Vector2(15, 15), Color.White, 12);
                 }
 
-                // collectBallV is set only when a ball was hit, giving three dots along the
+                // collideBallV is set only when a ball was hit, giving three dots along the
                 // direction the struck ball will go.
-                if (collectBallV.Length() > 0)
+                if (collideBallV.Length() > 0)
                 {
-                    A2B2 = Vector2.Normalize(collectBallV);
+                    A2B2 = Vector2.Normalize(collideBallV);
                     for (int i = 45; i <= 135; i += 45)
                     {
                         DrawHelper.AddDrawTex(pointTex, endPos + A2B2 * i + A2B2 * 23 - new Vector2(15, 15), Color.White, 12);
@@ -129,7 +129,7 @@ namespace testBallGame1
                 if (cueType == 0)//自动状态 轰杆
                 {
                     float minDis = 10000;
-                    collectBallV = Vector2.Zero;
+                    collideBallV = Vector2.Zero;
                     //找瞄准线上离白球最近的球
                     foreach (ballClass b in BallList)
                     {
@@ -164,7 +164,7 @@ namespace testBallGame1
 
                             length = endPos - cuepos;
                             minDis = WtoB.Length();
-                            collectBallV = b.pos - endPos;
+                            collideBallV = b.pos - endPos;
                         }
                     }
 
@@ -203,7 +203,7 @@ namespace testBallGame1
                     if (longLength.Length() < length.Length())
                     {
                         length = longLength;
-                        collectBallV = Vector2.Zero;
+                        collideBallV = Vector2.Zero;
                         endPos = tempEndPos;
                     }
 

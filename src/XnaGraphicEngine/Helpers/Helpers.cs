@@ -65,7 +65,7 @@ namespace XnaGraphicEngine.Helpers
 
     class FontManager
     {
-        static private Hashtable myFontDTable = new Hashtable();
+        static private Hashtable myFontTable = new Hashtable();
         static private ContentManager content = null;
         ///<summary>加载新的字体，参数：名称，相对路径</summary>
         static public bool AddNewFont(String name, String path)
@@ -76,20 +76,20 @@ namespace XnaGraphicEngine.Helpers
             }
 
             // An already cached name keeps its first font, whatever path is passed now.
-            if (myFontDTable.ContainsKey(name))
+            if (myFontTable.ContainsKey(name))
             {
                 return true;
             }
             else
             {
-                SpriteFont outTex = content.Load<SpriteFont>(path);
-                if (outTex == null)
+                SpriteFont outFont = content.Load<SpriteFont>(path);
+                if (outFont == null)
                 {
                     return false;
                 }
                 else
                 {
-                    myFontDTable.Add(name, outTex);
+                    myFontTable.Add(name, outFont);
                     return true;
                 }
             }
@@ -99,9 +99,9 @@ namespace XnaGraphicEngine.Helpers
         {
             // Returns null for a name never added or never loaded, as AddNewFont fails until
             // SetContent has been called.
-            if (myFontDTable.ContainsKey(name))
+            if (myFontTable.ContainsKey(name))
             {
-                return (SpriteFont)(myFontDTable[name]);
+                return (SpriteFont)(myFontTable[name]);
             }
             else
             {
