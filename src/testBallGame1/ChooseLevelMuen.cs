@@ -5,7 +5,7 @@ using XnaGraphicEngine.Helpers;
 namespace testBallGame1
 {
     /// <summary>
-    /// Shows one stage's 30 levels as three pages of ten. UpData returns the chosen level 1..30
+    /// Shows one stage's 30 levels as three pages of ten. UpDate returns the chosen level 1..30
     /// within the stage, 0 for back, and -1 otherwise.
     /// </summary>
     class ChooseLevelMuen
@@ -48,7 +48,7 @@ namespace testBallGame1
 
         }
 
-        public  int UpData(GameTime gameTime)
+        public  int UpDate(GameTime gameTime)
         {
             switch (curType)
             {

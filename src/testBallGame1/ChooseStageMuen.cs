@@ -8,7 +8,7 @@ namespace testBallGame1
 {
     /// <summary>
     /// Carousel of five stages (0..4): the centre card is the current stage and the side cards are
-    /// its neighbours. UpData returns 1 to open the centre stage, -1 for back, and 0 otherwise.
+    /// its neighbours. UpDate returns 1 to open the centre stage, -1 for back, and 0 otherwise.
     /// </summary>
     class ChooseStageMuen
     {
@@ -79,7 +79,7 @@ namespace testBallGame1
             curType = 0;
         }
 
-        public int UpData(GameTime gameTime)
+        public int UpDate(GameTime gameTime)
         {
             switch (curType)
             {

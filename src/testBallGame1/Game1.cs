@@ -260,7 +260,7 @@ namespace testBallGame1
                     break;
                 case 1: //ChooseStage
                     {
-                        int iTemp = chooseStageUI.UpData(gameTime);
+                        int iTemp = chooseStageUI.UpDate(gameTime);
                         if (iTemp == 1)
                         {
                             chooseLevelUI.Init(chooseStageUI.ChooseStage);
@@ -278,7 +278,7 @@ namespace testBallGame1
                     break;
                 case 2: //chooseLevel
                     {
-                        int iTemp = chooseLevelUI.UpData(gameTime);
+                        int iTemp = chooseLevelUI.UpDate(gameTime);
 
                         if (iTemp == 0)
                         {

@@ -243,7 +243,7 @@ namespace testBallGame1
             {
                 item.UpDate(gameTime);
             }
-            tipsBig.UpData(gameTime);
+            tipsBig.UpDate(gameTime);
 
             // Finished tips are collected first and removed afterwards, because removing from
             // tipsSmallList inside its own foreach would throw.

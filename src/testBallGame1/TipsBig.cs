@@ -20,7 +20,7 @@ namespace testBallGame1
         {
 
         }
-        public void UpData(GameTime gameTime)
+        public void UpDate(GameTime gameTime)
         {
             time += gameTime.ElapsedGameTime.Milliseconds;
             switch (myType)
